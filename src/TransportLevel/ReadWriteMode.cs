@@ -1,0 +1,8 @@
+namespace TransportLevel
+{
+    public enum ReadWriteMode
+    {
+        Read,
+        Write
+    }
+}
