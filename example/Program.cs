@@ -13,30 +13,30 @@ var device = new DeviceStub(1);
 var speed = new JalmenexParameter(7, 2, new ValueConverter(1)) { Value = 12.5m };
 
 new WriteParameterCommand(speed, "Speed was not written").ExecuteAsync(device, protocol, 1).GetAwaiter().GetResult();
-Console.WriteLine($"J1: wrote 12.5, the device answered {speed.Value}");
+Console.WriteLine($"Write: wrote 12.5, the device answered {speed.Value}");
 try
 {
     new WriteParameterCommand(speed, "Speed was not written").ExecuteAsync(device, protocol, 2).GetAwaiter().GetResult();
 }
 catch (InvalidOperationException exception)
 {
-    Console.WriteLine($"J1, no device at address 2: {exception.Message}");
+    Console.WriteLine($"Write, no device at address 2: {exception.Message}");
 }
 
 var limit = new JalmenexParameter(8, new ValueConverter(0)) { Value = 40 };
 new WriteParameterWithoutAnswerCommand(limit, "Limit was not written").ExecuteAsync(device, protocol, 2).GetAwaiter().GetResult();
-Console.WriteLine($"J2, no device at address 2: completed, value kept {limit.Value}");
+Console.WriteLine($"Write without answer, no device at address 2: completed, value kept {limit.Value}");
 
 foreach (var (address, allowed) in new[] { (1, "12.5"), (1, "10"), (2, "12.5") })
 {
     try
     {
         new ReadAndCheckParameterCommand(speed, new[] { allowed }, "Speed is not allowed").ExecuteAsync(device, protocol, address).GetAwaiter().GetResult();
-        Console.WriteLine($"J3, allowed {allowed}: read {speed.Value}");
+        Console.WriteLine($"Read and check, allowed {allowed}: read {speed.Value}");
     }
     catch (InvalidOperationException exception)
     {
-        Console.WriteLine($"J3, allowed {allowed} at address {address}: {exception.Message} (value {speed.Value})");
+        Console.WriteLine($"Read and check, allowed {allowed} at address {address}: {exception.Message} (value {speed.Value})");
     }
 }
 
@@ -48,4 +48,4 @@ using (var writer = new ResourceWriter(file))
 }
 using (var reader = new ResourceReader(file))
     foreach (var entry in reader.GetDictionaryEntries())
-        Console.WriteLine($"J5: {entry.Key} = {entry.Value}");
+        Console.WriteLine($"Resources file: {entry.Key} = {entry.Value}");
